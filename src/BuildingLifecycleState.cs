@@ -1,0 +1,7 @@
+public enum BuildingLifecycleState
+{
+    UnderConstruction,
+    Active,
+    Damaged,
+    Destroyed
+}

@@ -1,0 +1,8 @@
+public enum PlacementValidityState
+{
+    Valid,
+    Blocked,
+    NoMoney,
+    UniqueAlreadyExists,
+    MissingResourceNode
+}

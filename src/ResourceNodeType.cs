@@ -1,0 +1,5 @@
+public enum ResourceNodeType
+{
+    Forest,
+    Stone
+}

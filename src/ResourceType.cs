@@ -1,0 +1,8 @@
+public enum ResourceType
+{
+    People,
+    Food,
+    Wood,
+    Stone,
+    Gold
+}
