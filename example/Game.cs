@@ -108,7 +108,7 @@ public static class Game
         quarry.requiresAdjacentResourceNode = true;
         quarry.requiredResourceNodeType = ResourceNodeType.Stone;
 
-        BuildingData market = Building("Рынок", new Color(0.3f, 0.5f, 0.9f), 1, 1, 3f, Cost(10, 5, 20));
+        BuildingData market = Building("Рынок", new Color(0.3f, 0.5f, 0.9f), 1, 1, 3f, Cost(6, 3, 15));
         market.consumes.Add(Amount(ResourceType.Food, 1));
         market.produces.Add(Amount(ResourceType.Gold, 3));
         market.workersRequired = 1;
