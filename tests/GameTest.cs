@@ -43,6 +43,14 @@ public abstract class GameTest : IDisposable
         return output.ToString().Substring(from);
     }
 
+    /// <summary>
+    /// Everything printed since the test began.
+    /// </summary>
+    protected string Printed()
+    {
+        return output.ToString();
+    }
+
     protected string Look()
     {
         return Play("look");
