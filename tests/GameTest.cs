@@ -19,7 +19,6 @@ public abstract class GameTest : IDisposable
     {
         Console.SetOut(output);
         Game.Setup();
-        UnityEngine.Random.InitState(1);
         Player.Start("menu");
     }
 

@@ -288,11 +288,13 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Clears the input, the quit request and the time scale, then loads the scene.
+        /// Clears the input, the quit request and the time scale, seeds Random anew, then loads
+        /// the scene.
         /// </summary>
         public static void Start(string sceneName)
         {
             Engine.quitRequested = false;
+            Random.generator = new System.Random(Random.Seed);
             Time.timeScale = 1f;
             Input.keysDown.Clear();
             Input.mouseButtonsDown.Clear();

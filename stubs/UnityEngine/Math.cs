@@ -236,12 +236,9 @@ namespace UnityEngine
     /// </summary>
     public static class Random
     {
-        private static System.Random generator = new System.Random(1);
+        internal const int Seed = 1;
 
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
+        internal static System.Random generator = new System.Random(Seed);
 
         /// <summary>
         /// From min up to but not including max; min itself when max is not above it.
