@@ -28,17 +28,13 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// Plays the commands, one a line, and returns what they printed.
+    /// Plays the commands, one a line, as the start does until the game quits, and returns what
+    /// they printed.
     /// </summary>
     protected string Play(string commands)
     {
         int from = output.GetStringBuilder().Length;
-
-        foreach (string line in commands.Split('\n'))
-        {
-            Player.Execute(line);
-        }
-
+        Player.Run(new StringReader(commands));
         return output.ToString().Substring(from);
     }
 

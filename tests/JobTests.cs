@@ -13,8 +13,9 @@ public class JobTests : GameTest
         Assert.Contains("Canvas/ResourcePanel/Gold: Золото: 100", Look());
 
         Player.Start("menu");
-        Assert.Contains("Выход из игры", Play("button Выход"));
-        Assert.True(Player.HasQuit);
+        string exit = Play("button Выход\nlook");
+        Assert.Contains("Выход из игры", exit);
+        Assert.DoesNotContain("Играть", exit);
     }
 
     [Fact]
@@ -127,10 +128,12 @@ public class JobTests : GameTest
     public void BuildingBesideARoadToTheTownHallWorksAndOneBesideALooseRoadDoesNot()
     {
         OpenCity();
-        BuildTownHallAndRoad();
-        Play("key Alpha2\npoint 4.5 4.5\nclick\npoint 5.5 4.5\nclick\nkey Space\n" +
+        Play("key Alpha1\npoint 9.5 9.5\nclick\nwait 4.2\n" +
              "key Alpha3\npoint 12.5 10.5\nclick\npoint 4.5 5.5\nclick\nkey Escape\nwait 3.1");
+        Assert.Equal(2, Count(Look(), "Text: НЕТ ДОРОГИ"));
 
+        Play("key Alpha2\npoint 11.5 9.5\nclick\npoint 14.5 9.5\nclick\nkey Space\n" +
+             "point 4.5 4.5\nclick\npoint 5.5 4.5\nclick\nkey Space\nkey Escape");
         string screen = Look();
         Assert.Contains("Дом(Clone) at (12.50, 0.00, 10.50) RGBA(0.800, 0.400, 0.300, 1.000)", screen);
         Assert.Contains("Дом(Clone) at (4.50, 0.00, 5.50) RGBA(0.360, 0.180, 0.135, 1.000)", screen);
@@ -202,10 +205,11 @@ public class JobTests : GameTest
         Assert.Contains("Работает зданий: 2, без рабочих: 0", Look());
 
         economy.Set(ResourceType.Wood, 100);
+        economy.Set(ResourceType.Stone, 100);
         economy.Set(ResourceType.Gold, 100);
-        string screen = Play("key Alpha4\npoint 13.5 10.5\nclick\npoint 14.5 8.5\nclick\nkey Escape\nwait 4\nlook");
-        Assert.Equal(1, Count(screen, "Ферма(Clone)/StatusLabel(Clone)/Text: НЕТ РАБОЧИХ"));
-        Assert.DoesNotContain("Рынок(Clone)/StatusLabel", screen);
+        string screen = Play("key Alpha4\npoint 13.5 10.5\nclick\nkey Alpha7\npoint 14.5 8.5\nclick\nkey Escape\nwait 4\nlook");
+        Assert.Equal(1, Count(screen, "Рынок(Clone)/StatusLabel(Clone)/Text: НЕТ РАБОЧИХ"));
+        Assert.DoesNotContain("Ферма(Clone)/StatusLabel", screen);
 
         Find<ProductionSystem>().SetProductionMultiplier(ResourceType.Food, 0f);
         economy.Set(ResourceType.Food, 0);
@@ -339,8 +343,9 @@ public class JobTests : GameTest
         Assert.DoesNotContain("GameResult/Panel", screen);
 
         Play("wait 110");
-        Assert.Contains("Quit game requested.", Play("button Выйти"));
-        Assert.True(Player.HasQuit);
+        string quit = Play("button Выйти\nlook");
+        Assert.Contains("Quit game requested.", quit);
+        Assert.DoesNotContain("Camera at", quit);
     }
 
     [Fact]

@@ -280,8 +280,6 @@ namespace UnityEngine
     /// </summary>
     public static class Player
     {
-        public static bool HasQuit => Engine.quitRequested;
-
         public static void RegisterScene(string sceneName, Action builder)
         {
             Engine.builders[sceneName] = builder;
@@ -313,7 +311,7 @@ namespace UnityEngine
                 Execute(line);
         }
 
-        public static void Execute(string line)
+        private static void Execute(string line)
         {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#"))

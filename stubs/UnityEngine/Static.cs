@@ -50,7 +50,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public const float FrameSeconds = 0.02f;
+        internal const float FrameSeconds = 0.02f;
 
         public static float timeScale { get; set; } = 1f;
 
