@@ -303,17 +303,23 @@ public static class Game
         data.prefab = Cube(name, color, new Vector3(width * 0.9f, 0.8f, depth * 0.9f));
         data.constructionTime = constructionTime;
         data.cost = cost;
-        data.footprint.Clear();
+        data.footprint = Rectangle(width, depth);
+        return data;
+    }
+
+    private static List<FootprintCellData> Rectangle(int width, int depth)
+    {
+        List<FootprintCellData> cells = new List<FootprintCellData>();
 
         for (int x = 0; x < width; x++)
         {
             for (int z = 0; z < depth; z++)
             {
-                data.footprint.Add(new FootprintCellData(x, z));
+                cells.Add(new FootprintCellData(x, z));
             }
         }
 
-        return data;
+        return cells;
     }
 
     /// <summary>
@@ -379,20 +385,10 @@ public static class Game
         int depth)
     {
         ResourceNodePlacer placer = new GameObject(name).AddComponent<ResourceNodePlacer>();
-        List<FootprintCellData> footprint = new List<FootprintCellData>();
-
-        for (int x = 0; x < width; x++)
-        {
-            for (int z = 0; z < depth; z++)
-            {
-                footprint.Add(new FootprintCellData(x, z));
-            }
-        }
-
         Set(placer, "gridSystem", grid);
         Set(placer, "nodeType", type);
         Set(placer, "prefab", prefab);
-        Set(placer, "footprint", footprint);
+        Set(placer, "footprint", Rectangle(width, depth));
         Set(placer, "origin", origin);
     }
 
