@@ -59,10 +59,9 @@ namespace UnityEngine
                 b.enabledCalled = true;
                 Call(b, "OnEnable");
             }
-            else if (!running && b.enabledCalled)
+            else if (!running)
             {
-                b.enabledCalled = false;
-                Call(b, "OnDisable");
+                Disable(b);
             }
         }
 
@@ -72,7 +71,7 @@ namespace UnityEngine
                 Refresh(b);
         }
 
-        internal static bool Call(Behaviour b, string methodName)
+        internal static void Call(Behaviour b, string methodName)
         {
             Type type = b.GetType();
             if (!methods.TryGetValue((type, methodName), out MethodInfo method))
@@ -85,7 +84,7 @@ namespace UnityEngine
             }
 
             if (method == null)
-                return false;
+                return;
 
             try
             {
@@ -97,8 +96,6 @@ namespace UnityEngine
                 Exception inner = e.InnerException ?? e;
                 Console.WriteLine($"Error: {inner.GetType().Name}: {inner.Message} ({type.Name}.{methodName})");
             }
-
-            return true;
         }
 
         internal static void QueueDestroy(Object obj)
