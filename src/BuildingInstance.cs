@@ -170,8 +170,9 @@ public class BuildingInstance : MonoBehaviour
     /// </summary>
     private void ApplyOperationalVisual()
     {
-        // Stage visuals own the look during construction, so tinting waits until completion.
-        if (LifecycleState == BuildingLifecycleState.UnderConstruction)
+        // Stage visuals own the look during construction and the lifecycle tint owns it once
+        // damaged or destroyed, so only an active building is tinted here.
+        if (LifecycleState != BuildingLifecycleState.Active)
         {
             return;
         }
