@@ -147,6 +147,8 @@ public class BuildingSystem : MonoBehaviour
 
         HandleCancelInput();
 
+        HandleBuildingSelectionHotkeys();
+
         if (isDemolitionMode)
         {
             buildingGhost?.HideGhost();
@@ -168,8 +170,6 @@ public class BuildingSystem : MonoBehaviour
         }
 
         demolitionPreview?.Hide();
-
-        HandleBuildingSelectionHotkeys();
 
         if (selectedBuildingData == null)
         {
