@@ -66,6 +66,15 @@ public class BuildingConstructionController : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        // The stage object is not parented, so it is removed with the building here.
+        if (currentStageObject != null)
+        {
+            Destroy(currentStageObject);
+        }
+    }
+
     private void CacheFinalRenderers()
     {
         finalRenderers.Clear();

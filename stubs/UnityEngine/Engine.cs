@@ -156,7 +156,7 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (Behaviour b in go.GetComponentsInChildren<Behaviour>(true))
-                    Disable(b);
+                    Retire(b);
 
                 go.transform.parent?.children.Remove(go.transform);
                 MarkDestroyed(go);
@@ -164,7 +164,7 @@ namespace UnityEngine
             else if (obj is Component component)
             {
                 if (component is Behaviour b)
-                    Disable(b);
+                    Retire(b);
 
                 component.gameObject.components.Remove(component);
                 component.isDestroyed = true;
@@ -183,6 +183,16 @@ namespace UnityEngine
 
             b.enabledCalled = false;
             Call(b, "OnDisable");
+        }
+
+        /// <summary>
+        /// OnDisable, then OnDestroy on a behaviour that had woken, as Unity does when it goes.
+        /// </summary>
+        private static void Retire(Behaviour b)
+        {
+            Disable(b);
+            if (b.awoken)
+                Call(b, "OnDestroy");
         }
 
         private static void MarkDestroyed(GameObject go)
