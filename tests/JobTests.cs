@@ -47,6 +47,13 @@ public class JobTests : GameTest
         Assert.Contains("Рынок_Ghost", Look());
         Assert.Contains("Building selection cleared.", Play("click 1"));
         Assert.DoesNotContain("Рынок_Ghost", Look());
+
+        Play("key X");
+        Assert.Contains("Selected building [3]: Дом", Play("key Alpha3"));
+        Assert.Contains("Дом_Ghost", Look());
+        Play("key T");
+        Assert.Contains("Selected building [4]: Ферма", Play("key Alpha4"));
+        Assert.Contains("Ферма_Ghost", Look());
     }
 
     [Fact]
@@ -160,6 +167,9 @@ public class JobTests : GameTest
         screen = Play("wait 0.1\nlook");
         Assert.Contains("Золото: 49", screen);
         Assert.DoesNotContain("Дорога(Clone) at (14.50", screen);
+
+        Assert.Contains("Demolished building 'Дом'.", Play("key X\nkey Alpha3\npoint 5.5 5.5\nclick\nkey X\nclick"));
+        Assert.DoesNotContain("Дом_Foundation", Play("wait 0.1\nlook"));
     }
 
     [Fact]
@@ -262,7 +272,9 @@ public class JobTests : GameTest
         Assert.DoesNotContain("Disconnected decay", Play("wait 28"));
 
         Assert.Contains("Disconnected decay damaged building: Дом", Play("wait 3"));
-        Assert.Contains("Дом(Clone)/StatusLabel(Clone)/Text: ПОВРЕЖДЕНО", Look());
+        string screen = Look();
+        Assert.Contains("Дом(Clone)/StatusLabel(Clone)/Text: ПОВРЕЖДЕНО", screen);
+        Assert.Contains("Дом(Clone) at (5.50, 0.00, 5.50) RGBA(0.550, 0.450, 0.350, 1.000)", screen);
     }
 
     [Fact]
