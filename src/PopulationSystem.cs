@@ -355,9 +355,9 @@ public class PopulationSystem : MonoBehaviour
             foodConsumedLastTick = foodAvailable;
         }
 
-        // Uses peoplePerFood without the multiplier, so with a multiplier above 1 some may go
-        // hungry even after eating all food.
-        int fedPopulation = foodConsumedLastTick * peoplePerFood;
+        // The multiplier is applied here too, so each unit of food feeds fewer people when it is
+        // above 1.
+        int fedPopulation = Mathf.FloorToInt(foodConsumedLastTick * peoplePerFood / foodConsumptionMultiplier);
         hungryPopulation = Mathf.Max(0, totalPopulation - fedPopulation);
 
         if (starvationCanKill && hungryPopulation > 0)

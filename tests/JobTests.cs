@@ -246,6 +246,11 @@ public class JobTests : GameTest
         screen = Look();
         Assert.Contains("Population: Люди: 5/10", screen);
         Assert.Contains("<color=red>голодают: 6</color>", screen);
+
+        Find<PopulationSystem>().SetFoodConsumptionMultiplier(2f);
+        economy.Set(ResourceType.Food, 2);
+        Assert.Contains("Starvation: 1 people died.", Play("wait 5"));
+        Assert.Contains("Еда: нужно 4, съедено 2, <color=red>голодают: 1</color>", Look());
     }
 
     [Fact]
