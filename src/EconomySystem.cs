@@ -136,7 +136,17 @@ public class EconomySystem : MonoBehaviour
                 continue;
             }
 
-            if (!Has(cost.type, cost.amount))
+            // Entries of the same type are checked together, as TrySpend deducts them together.
+            int total = 0;
+            foreach (ResourceAmount same in costs)
+            {
+                if (same.type == cost.type && same.amount > 0)
+                {
+                    total += same.amount;
+                }
+            }
+
+            if (!Has(cost.type, total))
             {
                 return false;
             }
@@ -180,8 +190,6 @@ public class EconomySystem : MonoBehaviour
             return false;
         }
 
-        // Duplicate types in one list are each checked separately but deducted together, so the
-        // total can exceed what CanAfford checked; the subtraction here has no zero clamp.
         foreach (ResourceAmount cost in costs)
         {
             if (cost.amount <= 0)
