@@ -70,10 +70,13 @@ public class ResourceNodePlacer : MonoBehaviour
     }
 
     /// <summary>
-    /// An empty footprint gives zero cells and so a division by zero here.
+    /// An empty footprint gives zero cells, so the origin's centre is used.
     /// </summary>
     private Vector3 GetCenter(List<GridCoord> coords)
     {
+        if (coords.Count == 0)
+            return gridSystem.GridToWorldCenter(origin);
+
         Vector3 center = Vector3.zero;
 
         foreach (GridCoord coord in coords)
