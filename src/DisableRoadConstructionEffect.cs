@@ -1,6 +1,6 @@
 using UnityEngine;
 
-[CreateAssetMenuAttribute(
+[CreateAssetMenu(
     fileName = "DisableRoadConstructionEffect",
     menuName = "CityBuilder/Decree Effects/Disable Road Construction"
 )]

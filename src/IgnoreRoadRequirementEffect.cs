@@ -1,6 +1,6 @@
 using UnityEngine;
 
-[CreateAssetMenuAttribute(
+[CreateAssetMenu(
     fileName = "IgnoreRoadRequirementEffect",
     menuName = "CityBuilder/Decree Effects/Ignore Road Requirement"
 )]

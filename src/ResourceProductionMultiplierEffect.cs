@@ -1,6 +1,6 @@
 using UnityEngine;
 
-[CreateAssetMenuAttribute(
+[CreateAssetMenu(
     fileName = "ResourceProductionMultiplierEffect",
     menuName = "CityBuilder/Decree Effects/Resource Production Multiplier"
 )]
