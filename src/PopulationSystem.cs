@@ -307,8 +307,8 @@ public class PopulationSystem : MonoBehaviour
         int peoplePerFood = Mathf.Max(1, peopleFedPerFood);
         // Example: 10 residents at 4 per food need ceil(2.5) = 3 food; a multiplier of 1.5 makes
         // it ceil(4.5) = 5.
-        int baseFoodCanFeed = Mathf.CeilToInt((float)totalPopulation / peoplePerFood);
-        foodNeededLastTick = Mathf.CeilToInt(baseFoodCanFeed * foodConsumptionMultiplier);
+        int baseFoodNeeded = Mathf.CeilToInt((float)totalPopulation / peoplePerFood);
+        foodNeededLastTick = Mathf.CeilToInt(baseFoodNeeded * foodConsumptionMultiplier);
 
         // Without an economy nobody can be fed, so everyone is reported hungry.
         if (economy == null)
